@@ -1,0 +1,1 @@
+<%@ Application Inherits="PELVOMEX.Services.Global" Language="C#" %>

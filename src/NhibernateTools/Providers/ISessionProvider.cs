@@ -1,0 +1,10 @@
+using NHibernate;
+
+namespace NhibernateTools.Providers
+{
+    public interface ISessionProvider
+    {
+        ISession GetSession<T>();
+        ISession GetSession();
+    }
+}

@@ -1,0 +1,8 @@
+using Skolplatsen.Common.Contexts;
+
+namespace Skolplatsen.BLL.Contexts
+{
+    public class SkolplatsenUserContextImpl : ISkolplatsenUserContext
+    {
+    }
+}

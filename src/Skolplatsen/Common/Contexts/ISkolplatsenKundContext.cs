@@ -1,0 +1,6 @@
+namespace Skolplatsen.Common.Contexts
+{
+    public interface ISkolplatsenKundContext
+    {
+    }
+}
