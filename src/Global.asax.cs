@@ -194,6 +194,7 @@ namespace PELVOMEX.Services
 
         private void Application_BeginRequest(Object sender, EventArgs e)
         {
+            LaddaKund();
         }
 
         private void Application_EndRequest(Object sender, EventArgs e)

@@ -1,5 +1,4 @@
-// Stand-in for Castle's WCF integration facility, which no package registry serves.
-// The container accepts it as a facility; it hosts nothing, as no service component is declared.
+// Stand-in for Castle's WCF facility, which no registry serves; no service is declared, so it hosts nothing.
 using Castle.MicroKernel.Facilities;
 
 namespace Castle.Facilities.WcfIntegration

@@ -1,6 +1,4 @@
-// Stand-in for NHibernate.Burrow, which no package registry serves. NHibernate does the work:
-// one session factory from the configuration file, and a workspace of open sessions per thread.
-using NHibernate;
+// Stand-in for NHibernate.Burrow, which no registry serves: a workspace of NHibernate sessions per thread.
 using NHibernate.Cfg;
 using System;
 using System.Collections.Generic;
@@ -9,8 +7,7 @@ namespace NHibernate.Burrow
 {
     public class BurrowFramework
     {
-        private static readonly Lazy<ISessionFactory> factory =
-            new Lazy<ISessionFactory>(() => new Configuration().Configure().BuildSessionFactory());
+        private static readonly ISessionFactory factory = new Configuration().Configure().BuildSessionFactory();
 
         [ThreadStatic]
         private static Dictionary<string, ISession> workSpace;
@@ -30,7 +27,7 @@ namespace NHibernate.Burrow
             ISession session;
             if (!workSpace.TryGetValue(persistenceUnitName, out session))
             {
-                session = factory.Value.OpenSession();
+                session = factory.OpenSession();
                 workSpace.Add(persistenceUnitName, session);
             }
             return session;

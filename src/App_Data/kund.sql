@@ -1,0 +1,21 @@
+create table kund (
+  id int not null primary key,
+  namn nvarchar(200),
+  adress nvarchar(200),
+  postadress nvarchar(200),
+  postnr nvarchar(20),
+  telefonnr nvarchar(50),
+  kontaktperson nvarchar(200),
+  startsiderubrik nvarchar(200),
+  startsidepresentation nvarchar(4000),
+  internet_adress_test nvarchar(200),
+  internet_adress_utb nvarchar(200),
+  internet_adress_prod nvarchar(200),
+  kontakt_telefon nvarchar(50),
+  kontakt_epost nvarchar(200),
+  epost nvarchar(200),
+  domanrestriktion bit not null,
+  anvidgenererare int,
+  logo_Admin nvarchar(200),
+  logo_LMS nvarchar(200)
+);
