@@ -63,7 +63,7 @@ namespace PELVOMEX.Services
               );
 
             // Kept so Application_End can dispose the container and the services it owns.
-            this.Container = IoC.Instance.Container;
+            Container = IoC.Instance.Container;
 
             BurrowFramework framework = new BurrowFramework();
 
@@ -190,7 +190,7 @@ namespace PELVOMEX.Services
                 Container.Dispose();
         }
 
-        public IWindsorContainer Container { get; private set; }
+        public static IWindsorContainer Container { get; private set; }
 
         private void Application_BeginRequest(Object sender, EventArgs e)
         {

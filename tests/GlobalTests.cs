@@ -4,7 +4,6 @@ using PELVOMEX.Services;
 using Skolplatsen.BLL;
 using Skolplatsen.BLL.Contexts;
 using Skolplatsen.Common;
-using Skolplatsen.Common.IoC;
 using System;
 using System.Collections.Generic;
 using System.Configuration;
@@ -41,10 +40,11 @@ namespace PELVOMEX.Services.Tests
                     + "(1, 'http://Test.Alby.example/', 1), (2, 'http://test.bro.example', 0)", con).ExecuteNonQuery();
             }
 
-            var debug = (ServiceDebugBehavior)IoC.Instance.Container.Resolve<IServiceBehavior>();
+            var debug = (ServiceDebugBehavior)Global.Container.Resolve<IServiceBehavior>();
             Assert.False(debug.IncludeExceptionDetailInFaults);
             Assert.True(debug.HttpHelpPageEnabled);
-            Assert.True(IoC.Instance.Container.Resolve<ServiceMetadataBehavior>().HttpGetEnabled);
+            var metadata = Global.Container.Resolve<ServiceMetadataBehavior>();
+            Assert.True(metadata.HttpGetEnabled);
 
             var provider = SessionLocator.I.Get<ISessionProvider>();
             var session = provider.GetSession();
@@ -58,6 +58,8 @@ namespace PELVOMEX.Services.Tests
             var context = (SkolplatsenContextImpl)SkolplatsenCommon.I.SkolplatsenContext;
             Assert.Equal(new Dictionary<string, int> { { "test.alby.example", 1 }, { "test.bro.example", 2 } }, context.Kundids);
             Assert.Equal(0, ((SkolplatsenKundContextImpl)context.KundContextList[2]).Kund.Anvidgenererare);
+            Handle(new Global(), "Application_End");
+            Assert.NotSame(metadata, Global.Container.Resolve<ServiceMetadataBehavior>());
         }
 
         [Fact]
