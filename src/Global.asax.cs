@@ -145,14 +145,12 @@ namespace PELVOMEX.Services
 
             foreach (var kund in kunder)
             {
-                var skolplatsenKundContextImpl = new SkolplatsenKundContextImpl(kund);
                 // Dictionary.Add throws on a duplicate key, so customer ids must be unique.
-                kundContextList.Add(kund.ID, skolplatsenKundContextImpl);
+                kundContextList.Add(kund.ID, new SkolplatsenKundContextImpl(kund));
 
             }
 
-            SkolplatsenContextImpl skolplatsenContext = new SkolplatsenContextImpl(kundids, kundContextList);
-            SkolplatsenCommon.I.SkolplatsenContext = skolplatsenContext;
+            SkolplatsenCommon.I.SkolplatsenContext = new SkolplatsenContextImpl(kundids, kundContextList);
             SkolplatsenCommon.I.SkolplatsenUserContext = new SkolplatsenUserContextImpl();
         }
 
