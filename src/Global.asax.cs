@@ -38,11 +38,11 @@ namespace PELVOMEX.Services
             XmlConfigurator.Configure();
             log.Warn("Applikationen startar");
 
-            var spb = new ServiceDebugBehavior();
+            var debugBehavior = new ServiceDebugBehavior();
             // Keeps exception details out of SOAP faults sent to clients, while the help page
             // stays reachable over HTTP.
-            spb.IncludeExceptionDetailInFaults = false;
-            spb.HttpHelpPageEnabled = true;
+            debugBehavior.IncludeExceptionDetailInFaults = false;
+            debugBehavior.HttpHelpPageEnabled = true;
             var metadataBehavior = new ServiceMetadataBehavior();
             metadataBehavior.HttpGetEnabled = true;
             var basicHttpBinding = new BasicHttpBinding();
@@ -54,7 +54,7 @@ namespace PELVOMEX.Services
             // components declared in Windsor.config can use it. The debug behaviour is registered
             // as an IServiceBehavior instance, so it applies to every hosted service.
             IoC.Instance.Container.AddFacility<WcfFacility>().Install(Castle.Windsor.Installer.Configuration.FromXmlFile("Windsor.config")).Register(
-              Component.For<IServiceBehavior>().Instance(spb),
+              Component.For<IServiceBehavior>().Instance(debugBehavior),
               Component.For<ServiceMetadataBehavior>().DependsOn(new
               {
                   httpGetEnabled = Convert.ToBoolean(ConfigurationManager.
